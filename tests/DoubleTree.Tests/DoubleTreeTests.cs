@@ -29,10 +29,7 @@ namespace DoubleTree.Tests
         private void ShowTree()
         {
             m_objForm = new Form();
-            m_objForm.ClientSize = new Size(300, 200);
             m_objTree = new DoubleTree();
-            m_objTree.Dock = DockStyle.Fill;
-            m_objTree.AutoScroll = true;
             m_objForm.Controls.Add(m_objTree);
             m_objForm.Show();
             Application.DoEvents();
