@@ -43,6 +43,16 @@ namespace DoubleTree {
             }
             set  {
                 List[index] = value;
+                value.m_intIndexOnCollection = index;
+                value.m_objParent = m_objParnetNode;
+                value.m_objCollectionImIn = this;
+                value.NodeChanged += new NodeChangedEvent(p_objNewNode_NodeChanged);
+                value.NodeAdded += new NodeAddedEvent(p_objNewNode_NodeAdded);
+                value.NodeRemoved += new NodeRemovedEvent(p_objNewNode_NodeRemoved);
+                value.m_objGroup = m_objGroup;
+                if (NodeAdded != null) {
+                    NodeAdded(value);
+                }
             }
         }
 

@@ -236,8 +236,21 @@ namespace DoubleTree.Tests
             objSecond.Remove();
             Assert.Equal(new[] { objFirst }, objParent.Nodes.Cast<DoubleTreeNode>());
             Assert.Null(m_objTree.SelectedLeftNode);
+            DoubleTreeNode objThird = new DoubleTreeNode("third");
+            objParent.Nodes[0] = objThird;
+            Assert.Same(objThird, m_objTree.SelectedLeftNode);
+            Assert.Same(objParent, objThird.Parent);
+            Assert.Null(objThird.NextNode);
+            objThird.Remove();
+            Assert.Empty(objParent.Nodes);
             m_objTree.Groups.Remove(objGroup);
             Assert.Null(m_objTree.SelectedRightNode);
+            DoubleTreeGroup objOther = new DoubleTreeGroup();
+            DoubleTreeNode objOtherRight = new DoubleTreeNode("other");
+            m_objTree.Groups.Add(new DoubleTreeGroup());
+            m_objTree.Groups[0] = objOther;
+            objOther.RightNodes.Add(objOtherRight);
+            Assert.Same(objOtherRight, m_objTree.SelectedRightNode);
         }
 
         [Fact]

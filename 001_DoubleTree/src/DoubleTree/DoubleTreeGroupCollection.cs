@@ -33,6 +33,12 @@ namespace DoubleTree
             set
             {
                 List[index] = value;
+                value.NodeChanged += new NodeChangedEvent(p_objNewGroup_NodeChanged);
+                value.RightNodeAddedToGroup += new NodeAddedToGroupEvent(p_objNewGroup_RightNodeAddedToGroup);
+                value.LeftNodeAddedToGroup += new NodeAddedToGroupEvent(p_objNewGroup_LeftNodeAddedToGroup);
+                value.NodeRemoved += new NodeRemovedEvent(p_objNewGroup_NodeRemoved);
+                if (GroupAdded != null)
+                    GroupAdded(value);
             }
         }
 
