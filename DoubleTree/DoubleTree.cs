@@ -257,8 +257,8 @@ namespace DoubleTree {
             }
             if (p_objNode.Nodes.Count > 0) {
                 // draw a line from this node to the nodes under it
-                int fltStartLine = intNodeLeftEdge - m_intLineSize;
-                p_objGraphics.DrawLine(p, (float)fltStartLine, (float)fltLineY + m_intItemHeight / 2, (float)fltStartLine, (float)fltLineY + m_intItemHeight);
+                int intStartLine = intNodeLeftEdge - m_intLineSize;
+                p_objGraphics.DrawLine(p, (float)intStartLine, (float)fltLineY + m_intItemHeight / 2, (float)intStartLine, (float)fltLineY + m_intItemHeight);
             }
             // the X location of the string
             int intNodeLeft = intNodeLeftEdge - (int)(System.Math.Max(0, SizeFromText.Width)) - m_intLineSize / 2 - m_intExtraStringSpace;
@@ -319,8 +319,8 @@ namespace DoubleTree {
             }
             if (p_objNode.Nodes.Count > 0) {
                 // draw a line from this node to the nodes under it
-                int fltStartLine = intNodeLeftEdge + m_intLineSize;
-                p_objGraphics.DrawLine(p, (float)fltStartLine, (float)fltLineY + m_intItemHeight / 2, (float)fltStartLine, (float)fltLineY + m_intItemHeight);
+                int intStartLine = intNodeLeftEdge + m_intLineSize;
+                p_objGraphics.DrawLine(p, (float)intStartLine, (float)fltLineY + m_intItemHeight / 2, (float)intStartLine, (float)fltLineY + m_intItemHeight);
 
             }
             int intNodeLeft = intNodeLeftEdge + (m_intLineSize / 2) + m_intExtraStringSpace;
@@ -346,7 +346,7 @@ namespace DoubleTree {
             return intLinesForCurrentNode;
         }
 
-        private int MeasureLeftNode(DoubleTreeNode p_objNode, Graphics p_objGraphics, int p_intNextLeftLine, int p_intNodeDepth, int p_intGroupIndex, ref float p_fltMaxLeft) {
+        private int MeasureLeftNode(DoubleTreeNode p_objNode, Graphics p_objGraphics, int p_intNextLeftLine, int p_intNodeDepth, int p_intGroupIndex, ref float p_fltMinLeft) {
             // set up this node
             int intLinesForCurrentNode = p_intNextLeftLine + 1;
             int intNodeLeftEdge = 0;
@@ -356,11 +356,11 @@ namespace DoubleTree {
             int intNodeLeft = intNodeLeftLineEnd - (int)SizeFromText.Width - m_intLineSize - m_intExtraStringSpace;
 
             // make sure we have the correct size for the whole tree
-            p_fltMaxLeft = System.Math.Min(intNodeLeft, p_fltMaxLeft);
+            p_fltMinLeft = System.Math.Min(intNodeLeft, p_fltMinLeft);
 
             // go through the tree recursively
             foreach (DoubleTreeNode y in p_objNode.Nodes) {
-                intLinesForCurrentNode = MeasureLeftNode(y, p_objGraphics, intLinesForCurrentNode, p_intNodeDepth + 1, p_intGroupIndex, ref p_fltMaxLeft);
+                intLinesForCurrentNode = MeasureLeftNode(y, p_objGraphics, intLinesForCurrentNode, p_intNodeDepth + 1, p_intGroupIndex, ref p_fltMinLeft);
             }
             return intLinesForCurrentNode;
         }
@@ -368,12 +368,12 @@ namespace DoubleTree {
             // set up this node
             int intLinesForCurrentNode = p_intNextRightLine + 1;
             int intNodeLeftEdge = 0;
-            int intNodeLeftLineEnd = intNodeLeftEdge + (p_intNodeDepth * m_intLineSize) + (m_intRootLineSize / 2);
+            int intNodeRightLineEnd = intNodeLeftEdge + (p_intNodeDepth * m_intLineSize) + (m_intRootLineSize / 2);
             // size of the string to be writen
             SizeF SizeFromText = p_objGraphics.MeasureString(p_objNode.Text, this.Font);
-            int intNodeLeft = intNodeLeftLineEnd + m_intLineSize + m_intExtraStringSpace + (int)SizeFromText.Width;
+            int intNodeRight = intNodeRightLineEnd + m_intLineSize + m_intExtraStringSpace + (int)SizeFromText.Width;
 
-            p_fltMaxRight = System.Math.Max(p_fltMaxRight, intNodeLeft);
+            p_fltMaxRight = System.Math.Max(p_fltMaxRight, intNodeRight);
             // go through the tree recursively
             foreach (DoubleTreeNode y in p_objNode.Nodes) {
                 intLinesForCurrentNode = MeasureRightNode(y, p_objGraphics, intLinesForCurrentNode, p_intNodeDepth + 1, p_intGroupIndex, ref p_fltMaxRight);
@@ -402,11 +402,11 @@ namespace DoubleTree {
                 DoubleTreeNode objFoundNode = null;
                 DoubleTreeGroup objFoundGroup = null;
 
-                Point ptMoustLoc = this.PointToClient(Control.MousePosition);
+                Point ptMouseLoc = this.PointToClient(Control.MousePosition);
 
                 foreach (DoubleTreeGroup g in m_objGroups) {
                     foreach (DoubleTreeNode n in g.LeftNodes) {
-                        objFoundNode = CheckLeftNode(n, ptMoustLoc);
+                        objFoundNode = CheckLeftNode(n, ptMouseLoc);
                         if (m_blnLeftNodeFound) {
                             objFoundGroup = g;
                             break;
@@ -416,7 +416,7 @@ namespace DoubleTree {
                         break;
                     }
                     foreach (DoubleTreeNode n in g.RightNodes) {
-                        objFoundNode = CheckRightNode(n, ptMoustLoc);
+                        objFoundNode = CheckRightNode(n, ptMouseLoc);
                         if (m_blnRightNodeFound) {
                             objFoundGroup = g;
                             break;
@@ -476,17 +476,17 @@ namespace DoubleTree {
             }
         }
 
-        private DoubleTreeNode CheckLeftNode(DoubleTreeNode p_objNode, Point p_ptMoustLoc) {
+        private DoubleTreeNode CheckLeftNode(DoubleTreeNode p_objNode, Point p_ptMouseLoc) {
             DoubleTreeNode objFoundNode = null;
             RectangleF Size = p_objNode.Bounds;
-            if (Size.Contains(p_ptMoustLoc.X - this.AutoScrollPosition.X, p_ptMoustLoc.Y - this.AutoScrollPosition.Y)) {
+            if (Size.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
                 p_objNode.m_blnIsSelected = true;
                 m_blnLeftNodeFound = true;
                 objFoundNode = p_objNode;
             }
             if (!m_blnLeftNodeFound) {
                 foreach (DoubleTreeNode n in p_objNode.Nodes) {
-                    objFoundNode = CheckLeftNode(n, p_ptMoustLoc);
+                    objFoundNode = CheckLeftNode(n, p_ptMouseLoc);
                     if (m_blnLeftNodeFound) {
                         break;
                     }
@@ -495,17 +495,17 @@ namespace DoubleTree {
 
             return objFoundNode;
         }
-        private DoubleTreeNode CheckRightNode(DoubleTreeNode p_objNode, Point p_ptMoustLoc) {
+        private DoubleTreeNode CheckRightNode(DoubleTreeNode p_objNode, Point p_ptMouseLoc) {
             DoubleTreeNode objFoundNode = null;
             RectangleF Size = p_objNode.Bounds;
-            if (Size.Contains(p_ptMoustLoc.X - this.AutoScrollPosition.X, p_ptMoustLoc.Y - this.AutoScrollPosition.Y)) {
+            if (Size.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
                 p_objNode.m_blnIsSelected = true;
                 m_blnRightNodeFound = true;
                 objFoundNode = p_objNode;
             }
             if (!m_blnRightNodeFound) {
                 foreach (DoubleTreeNode n in p_objNode.Nodes) {
-                    objFoundNode = CheckRightNode(n, p_ptMoustLoc);
+                    objFoundNode = CheckRightNode(n, p_ptMouseLoc);
                     if (m_blnRightNodeFound) {
                         break;
                     }
@@ -584,7 +584,7 @@ namespace DoubleTree {
             base.Invalidate();
         }
 
-        private void m_objGroups_NodeRemoved(DoubleTreeNode p_objNewNode) {
+        private void m_objGroups_NodeRemoved(DoubleTreeNode p_objNode) {
             base.Invalidate();
         }
 

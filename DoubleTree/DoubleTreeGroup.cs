@@ -68,10 +68,10 @@ namespace DoubleTree
                 NodeChanged();
         }
 
-        private void MyNodeRemoved(DoubleTreeNode p_objNewNode)
+        private void MyNodeRemoved(DoubleTreeNode p_objNode)
         {
             if (NodeRemoved != null)
-                NodeRemoved(p_objNewNode);
+                NodeRemoved(p_objNode);
         }
 
         #endregion

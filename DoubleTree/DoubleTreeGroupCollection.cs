@@ -62,10 +62,10 @@ namespace DoubleTree
                 NodeChanged();
         }
 
-        private void p_objNewGroup_NodeRemoved(DoubleTreeNode p_objNewNode)
+        private void p_objNewGroup_NodeRemoved(DoubleTreeNode p_objNode)
         {
             if (NodeRemoved != null)
-                NodeRemoved(p_objNewNode);
+                NodeRemoved(p_objNode);
         }
 
 

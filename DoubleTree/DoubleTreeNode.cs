@@ -171,10 +171,10 @@ namespace DoubleTree
                 NodeAdded(p_objNewNode);
         }
 
-        private void m_objChildNodes_NodeRemoved(DoubleTreeNode p_objNewNode)
+        private void m_objChildNodes_NodeRemoved(DoubleTreeNode p_objNode)
         {
             if (NodeRemoved != null)
-                NodeRemoved(p_objNewNode);
+                NodeRemoved(p_objNode);
         }
     }
 }

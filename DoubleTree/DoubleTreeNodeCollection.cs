@@ -2,7 +2,7 @@ namespace DoubleTree {
     using System.Collections;
 
     public class DoubleTreeNodeCollection : CollectionBase {
-        private DoubleTreeNode m_objParnetNode = null;
+        private DoubleTreeNode m_objParentNode = null;
 
         internal DoubleTreeGroup m_objGroup = null;
 
@@ -14,13 +14,13 @@ namespace DoubleTree {
             m_objGroup = p_objGroup;
         }
         internal DoubleTreeNodeCollection(DoubleTreeNode p_objParentNode) {
-            m_objParnetNode = p_objParentNode;
-            m_objGroup = m_objParnetNode.DoubleTreeGroup;
+            m_objParentNode = p_objParentNode;
+            m_objGroup = m_objParentNode.DoubleTreeGroup;
         }
 
         public void Add(DoubleTreeNode p_objNewNode) {
             p_objNewNode.m_intIndexOnCollection = List.Add(p_objNewNode);
-            p_objNewNode.m_objParent = m_objParnetNode;
+            p_objNewNode.m_objParent = m_objParentNode;
             p_objNewNode.m_objCollectionImIn = this;
             p_objNewNode.NodeChanged += new NodeChangedEvent(p_objNewNode_NodeChanged);
             p_objNewNode.NodeAdded += new NodeAddedEvent(p_objNewNode_NodeAdded);
@@ -44,7 +44,7 @@ namespace DoubleTree {
             set  {
                 List[index] = value;
                 value.m_intIndexOnCollection = index;
-                value.m_objParent = m_objParnetNode;
+                value.m_objParent = m_objParentNode;
                 value.m_objCollectionImIn = this;
                 value.NodeChanged += new NodeChangedEvent(p_objNewNode_NodeChanged);
                 value.NodeAdded += new NodeAddedEvent(p_objNewNode_NodeAdded);
@@ -67,9 +67,9 @@ namespace DoubleTree {
                 NodeAdded(p_objNewNode);
             }
         }
-        private void p_objNewNode_NodeRemoved(DoubleTreeNode p_objNewNode) {
+        private void p_objNewNode_NodeRemoved(DoubleTreeNode p_objNode) {
             if (NodeRemoved != null) {
-                NodeRemoved(p_objNewNode);
+                NodeRemoved(p_objNode);
             }
         }
     }

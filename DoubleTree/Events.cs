@@ -8,5 +8,5 @@ namespace DoubleTree
     public delegate void NodeAddedEvent(DoubleTreeNode p_objNewNode);
     public delegate void NodeAddedToGroupEvent(DoubleTreeNode p_objNewNode,DoubleTreeGroup p_objGroup);
     public delegate void NodeChangedEvent();
-    public delegate void NodeRemovedEvent(DoubleTreeNode p_objNewNode);
+    public delegate void NodeRemovedEvent(DoubleTreeNode p_objNode);
 }
