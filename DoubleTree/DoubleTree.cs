@@ -183,9 +183,7 @@ namespace DoubleTree {
             this.AutoScrollMinSize = new Size((int)(fltMaxRight - fltMinLeft) + this.AutoScrollMargin.Width, (intNextLeftLine) * m_intItemHeight + m_intSomeRoomAtTop + this.AutoScrollMargin.Height + GroupIndex * m_intGroupMargin);
 
             // move the points to match the scrolling offset
-            float x = this.AutoScrollPosition.X;
-            float y = this.AutoScrollPosition.Y;
-            pe.Graphics.TranslateTransform(x, y);
+            pe.Graphics.TranslateTransform(this.AutoScrollPosition.X, this.AutoScrollPosition.Y);
             
             // draw the control
             base.OnPaint(pe);
@@ -209,7 +207,7 @@ namespace DoubleTree {
                 SizeF SizeFromText = pe.Graphics.MeasureString("W", this.Font);
                 float fltLineX = intMiddle - (m_intRootLineSize / 2) - (m_intLineSize / 2);
                 float fltLineY = LineTopMargin + SizeFromText.Height / 2;
-                pe.Graphics.DrawLine(p, (float)fltLineX, (float)fltLineY, (float)fltLineX + m_intRootLineSize + m_intLineSize, (float)fltLineY);
+                pe.Graphics.DrawLine(p, fltLineX, fltLineY, fltLineX + m_intRootLineSize + m_intLineSize, fltLineY);
                 // left nodes
                 foreach (DoubleTreeNode n in g.LeftNodes) {
                     intNextLeftLine = DrawLeftNode(n, pe.Graphics, intNextLeftLine, 0, GroupIndex, intMiddle);
@@ -236,14 +234,13 @@ namespace DoubleTree {
             // size of the string to be writen
             SizeF SizeFromText = p_objGraphics.MeasureString(p_objNode.Text, this.Font);
             if (p_objNode.Text.Length == 0) {
-                SizeF SizeFromTextCopy = p_objGraphics.MeasureString("W", this.Font);
-                SizeFromText.Height = SizeFromTextCopy.Height;
+                SizeFromText.Height = p_objGraphics.MeasureString("W", this.Font).Height;
             }
             // location for the lines
             float fltLineX = intNodeLeftEdge,
                   fltLineY = intNodeTopMargin + SizeFromText.Height / 2;
             // draw the horixontal line for the node
-            p_objGraphics.DrawLine(p, (float)fltLineX, (float)fltLineY, (float)fltLineX - m_intLineSize / 2, (float)fltLineY);
+            p_objGraphics.DrawLine(p, fltLineX, fltLineY, fltLineX - m_intLineSize / 2, fltLineY);
 
             if (p_objNode.NextNode != null) {
                 // draw a line to the node under this one
@@ -253,12 +250,12 @@ namespace DoubleTree {
                     intNewLineCount += 1; // for the node.  Note that when this is called recursively, the intNodeDepth won't be the same
                     intNewLineCount += CountofNodes(n);
                 }
-                p_objGraphics.DrawLine(p, (float)fltLineX, (float)fltLineY, (float)fltLineX, fltLineY + ((intNewLineCount) * m_intItemHeight));
+                p_objGraphics.DrawLine(p, fltLineX, fltLineY, fltLineX, fltLineY + ((intNewLineCount) * m_intItemHeight));
             }
             if (p_objNode.Nodes.Count > 0) {
                 // draw a line from this node to the nodes under it
                 int intStartLine = intNodeLeftEdge - m_intLineSize;
-                p_objGraphics.DrawLine(p, (float)intStartLine, (float)fltLineY + m_intItemHeight / 2, (float)intStartLine, (float)fltLineY + m_intItemHeight);
+                p_objGraphics.DrawLine(p, intStartLine, fltLineY + m_intItemHeight / 2, intStartLine, fltLineY + m_intItemHeight);
             }
             // the X location of the string
             int intNodeLeft = intNodeLeftEdge - (int)(System.Math.Max(0, SizeFromText.Width)) - m_intLineSize / 2 - m_intExtraStringSpace;
@@ -283,7 +280,7 @@ namespace DoubleTree {
             foreach (DoubleTreeNode y in p_objNode.Nodes) {
                 intLinesForCurrentNode = DrawLeftNode(y, p_objGraphics, intLinesForCurrentNode, p_intNodeDepth + 1, p_intGroupIndex, p_intMiddle);
             }
-            ((IDisposable)s).Dispose();
+            s.Dispose();
             // we return to the function that calls this one the last node line count
             return intLinesForCurrentNode;
         }
@@ -298,14 +295,13 @@ namespace DoubleTree {
             int intNodeTopMargin = m_intItemHeight * p_intNextRightLine + p_intGroupIndex * m_intGroupMargin + m_intSomeRoomAtTop;
             SizeF SizeFromText = p_objGraphics.MeasureString(p_objNode.Text, this.Font);
             if (p_objNode.Text.Length == 0) {
-                SizeF SizeFromTextCopy = p_objGraphics.MeasureString("W", this.Font);
-                SizeFromText.Height = SizeFromTextCopy.Height;
+                SizeFromText.Height = p_objGraphics.MeasureString("W", this.Font).Height;
             }
 
             float fltLineX = intNodeLeftEdge,
                   fltLineY = intNodeTopMargin + SizeFromText.Height / 2;
 
-            p_objGraphics.DrawLine(p, (float)fltLineX, (float)fltLineY, (float)fltLineX + m_intLineSize / 2, (float)fltLineY);
+            p_objGraphics.DrawLine(p, fltLineX, fltLineY, fltLineX + m_intLineSize / 2, fltLineY);
 
             if (p_objNode.NextNode != null) {
                 // draw a line to the node under this one
@@ -315,12 +311,12 @@ namespace DoubleTree {
                     intNewLineCount += 1; // for the node.  Note that when this is called recursively, the intNodeDepth won't be the same
                     intNewLineCount += CountofNodes(n);
                 }
-                p_objGraphics.DrawLine(p, (float)fltLineX, (float)fltLineY, (float)fltLineX, fltLineY + ((intNewLineCount) * m_intItemHeight));
+                p_objGraphics.DrawLine(p, fltLineX, fltLineY, fltLineX, fltLineY + ((intNewLineCount) * m_intItemHeight));
             }
             if (p_objNode.Nodes.Count > 0) {
                 // draw a line from this node to the nodes under it
                 int intStartLine = intNodeLeftEdge + m_intLineSize;
-                p_objGraphics.DrawLine(p, (float)intStartLine, (float)fltLineY + m_intItemHeight / 2, (float)intStartLine, (float)fltLineY + m_intItemHeight);
+                p_objGraphics.DrawLine(p, intStartLine, fltLineY + m_intItemHeight / 2, intStartLine, fltLineY + m_intItemHeight);
 
             }
             int intNodeLeft = intNodeLeftEdge + (m_intLineSize / 2) + m_intExtraStringSpace;
@@ -342,7 +338,7 @@ namespace DoubleTree {
             foreach (DoubleTreeNode y in p_objNode.Nodes) {
                 intLinesForCurrentNode = DrawRightNode(y, p_objGraphics, intLinesForCurrentNode, p_intNodeDepth + 1, p_intGroupIndex, p_intMiddle);
             }
-            ((IDisposable)s).Dispose();
+            s.Dispose();
             return intLinesForCurrentNode;
         }
 
@@ -478,8 +474,7 @@ namespace DoubleTree {
 
         private DoubleTreeNode CheckLeftNode(DoubleTreeNode p_objNode, Point p_ptMouseLoc) {
             DoubleTreeNode objFoundNode = null;
-            RectangleF Size = p_objNode.Bounds;
-            if (Size.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
+            if (p_objNode.Bounds.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
                 p_objNode.m_blnIsSelected = true;
                 m_blnLeftNodeFound = true;
                 objFoundNode = p_objNode;
@@ -497,8 +492,7 @@ namespace DoubleTree {
         }
         private DoubleTreeNode CheckRightNode(DoubleTreeNode p_objNode, Point p_ptMouseLoc) {
             DoubleTreeNode objFoundNode = null;
-            RectangleF Size = p_objNode.Bounds;
-            if (Size.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
+            if (p_objNode.Bounds.Contains(p_ptMouseLoc.X - this.AutoScrollPosition.X, p_ptMouseLoc.Y - this.AutoScrollPosition.Y)) {
                 p_objNode.m_blnIsSelected = true;
                 m_blnRightNodeFound = true;
                 objFoundNode = p_objNode;
